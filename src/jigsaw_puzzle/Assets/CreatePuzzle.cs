@@ -66,6 +66,7 @@ public class CreatePuzzle : MonoBehaviour {
 		bool createNew=!data.reset;
 		noOfRows=GameManager.noOfRows;
 		noOfColumns=GameManager.noOfColumns;
+		GameManager.instance.allPieces=new PuzzlePiece[noOfRows*noOfColumns];
 		image=_image;
 
 		float height=leftTop.position.y-rightBottom.position.y;

@@ -23,6 +23,7 @@ public class GameManager : MonoBehaviour {
 	public static PuzzleSaveData currentPuzzleData;
 	public static bool reset;
 	public static string GameTime = string.Empty;
+	private float playTime;
 
 	#region inspector
 	[HideInInspector]
@@ -74,8 +75,25 @@ public class GameManager : MonoBehaviour {
 	}
 
 	void Start() {
-		
+		if(CreatePuzzle.instance==null) {
+			return;
+		}
+		currentKey=currentFolderName+"-"+currentImage+"-"+Tokens;
+		currentPuzzleData=saveData.findPuzzle(currentKey);
+		if(currentPuzzleData==null) {
+			currentPuzzleData=new PuzzleSaveData(currentKey);
+			currentPuzzleData.addNewPieces(noOfRows*noOfColumns);
+			saveData.puzzles.Add(currentPuzzleData);
+		}
+		image=Resources.Load<Texture>(baseFolderPath+"/"+currentFolderName+"/"+currentImage);
+	}
 
+	void Update() {
+		if(StopApp || finished) {
+			return;
+		}
+		playTime+=Time.deltaTime;
+		GameTime=((int)playTime/60).ToString("00")+":"+((int)playTime%60).ToString("00");
 	}
 
 
@@ -232,6 +250,7 @@ public class GameManager : MonoBehaviour {
 					currentPuzzleData.cleared=puzzleData.cleared;
 				}
 				instance.SaveData();
+				SaveToFile();
 			}
 		}
 	}

@@ -108,6 +108,13 @@ public class GamePlayGUI : MonoBehaviour {
 
 
 	public void NextPuzzleButtonClicked() {
+		GameManager.StopApp = false;
+		AudioManager.instance.ButtonSound();
+		GameManager.currentImage = (int.Parse(GameManager.currentImage) + 1).ToString();
+		if (Resources.Load<Texture>(GameManager.baseFolderPath + "/" + GameManager.currentFolderName + "/" + GameManager.currentImage) == null) {
+			GameManager.currentImage = "1";
+		}
+		SceneManager.LoadScene("GamePlay");
 	}
 
 
@@ -124,8 +131,10 @@ public class GamePlayGUI : MonoBehaviour {
 	}
 
 	public void ReplayButtonClicked() {
+		GameManager.StopApp = false;
 		AudioManager.instance.ButtonSound();
 		GameManager.currentPuzzleData.reset=true;
+		GameManager.instance.SaveToFile();
 		SceneManager.LoadScene("GamePlay");
 	}
 }
