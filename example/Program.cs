@@ -99,7 +99,7 @@ public static class Program {
 				Console.WriteLine($"{g.name} {image.color}");
 			}
 			else if (g.name.EndsWith("Screen") || g.name == "BoardImage") {
-				Console.WriteLine(g.name + (g.activeSelf ? " shown" : " hidden"));
+				Console.WriteLine(g.name + (g.activeSelf ? " shown " : " hidden ") + g.GetComponent<Renderer>()?.material.mainTexture?.name);
 			}
 		}
 		if (GameManager.instance != null) {
