@@ -1,4 +1,4 @@
-// One test a job of ../shared/jobs.md, played through the example's scenes and commands, then the rules they rest on.
+// What the game does, played through the example's scenes and commands, then the rules it rests on.
 using System;
 using System.IO;
 using System.Linq;
@@ -6,11 +6,11 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class JobTests {
+public class GameTests {
 
 	readonly string folder = Directory.CreateTempSubdirectory().FullName;
 
-	public JobTests() {
+	public GameTests() {
 		Environment.SetEnvironmentVariable("JIGSAW_DATA", folder);
 		GameManager.noOfRows = 3;
 		GameManager.noOfColumns = 5;
