@@ -23,7 +23,6 @@ public class PuzzlePiece : MonoBehaviour {
 	private float originalRot;
 
 	public GameObject StarsAnimation;
-	private GameObject Instan;
 
 	// store the rotation in  multiples of 90 ie 0,1,2,3
 	[HideInInspector]
@@ -46,10 +45,6 @@ public class PuzzlePiece : MonoBehaviour {
 	public float height;
 
 
-	void Start() {
-		Instan = StarsAnimation;
-	}
-		
 	void Update() {
 		if (GameManager.StopApp == true) {
 			return;
@@ -136,22 +131,22 @@ public class PuzzlePiece : MonoBehaviour {
 		if (GameManager.StopApp == true) {
 			return;
 		}
-		int[] Sides = getSides();
+		int[] sides = getSides();
 		
 		// beyond left or right borders
-		if (Sides[0] != 0) {
+		if (sides[0] != 0) {
 			//rescale the piece so that it automatically aligns
 			transform.localScale = new Vector3(width*0.5f, height*0.5f, 0.5f);
-			float xPosition=(Sides[0]==1)? rightBottom.position.x : leftTop.position.x;
+			float xPosition=(sides[0]==1)? rightBottom.position.x : leftTop.position.x;
 			transform.position = new Vector3(xPosition,transform.position.y,transform.position.z);
 
 		}
 
 		// beyond top or bottom borders
-		if (Sides[1] != 0) {
+		if (sides[1] != 0) {
 			//rescale the piece so that it automatically aligns
 			transform.localScale = new Vector3(width*0.5f, height*0.5f, 0.5f);
-			float yPosition=(Sides[1]==-1)? rightBottom.position.y : leftTop.position.y;
+			float yPosition=(sides[1]==-1)? rightBottom.position.y : leftTop.position.y;
 			transform.position = new Vector3(transform.position.x,yPosition ,transform.position.z);
 
 
@@ -174,7 +169,7 @@ public class PuzzlePiece : MonoBehaviour {
 		if (distance < 0.1f && rotating==false && rotateDegree==0) {
 			Place(ini);
 
-			Instantiate (Instan, new Vector3 (transform.position.x, transform.position.y, -1f), Quaternion.identity);
+			Instantiate (StarsAnimation, new Vector3 (transform.position.x, transform.position.y, -1f), Quaternion.identity);
 
 			AudioManager.Play(placedSound.clip,1f);
 
