@@ -63,7 +63,7 @@ public class CreatePuzzle : MonoBehaviour {
 
 	internal void CreatePuzzleBoard (Texture _image,PuzzleSaveData data) {
 		GameManager.instance.finished=false;
-		bool createNew=!data.reset;
+		bool restoreSaved=!data.reset;
 		noOfRows=GameManager.noOfRows;
 		noOfColumns=GameManager.noOfColumns;
 		GameManager.instance.allPieces=new PuzzlePiece[noOfRows*noOfColumns];
@@ -87,13 +87,13 @@ public class CreatePuzzle : MonoBehaviour {
 		// for all rows and columns
 		int count=0;
 		for (int  y=0;y< noOfRows; y++) {
-			for (int r=0; r<noOfColumns; r++) {
-				CreatePiece(y,r,count,data);
+			for (int x=0; x<noOfColumns; x++) {
+				CreatePiece(y,x,count,data);
 				count++;
 			}
 		}
 
-		if(createNew) {
+		if(restoreSaved) {
 			for(int i=0;i< data.pieces.Count;i++) {
 				if(data.pieces[i].isPlaced) {
 					GameManager.instance.allPieces[i].Place(false);
@@ -101,12 +101,12 @@ public class CreatePuzzle : MonoBehaviour {
 			}
 		}
 
-		if(!createNew) {
+		if(!restoreSaved) {
 			GameManager.instance.Invoke("ScatterPieces",0.8f);
 		}
 	}
 	private void CreatePiece(int rowNo, int columnNo, int count,PuzzleSaveData pData) {
-		Vector3 savePosition=(Vector3)firstPiecePosition + new Vector3(columnNo*pieceWidth*actualPieceWidth,-rowNo*pieceHeight*actualPieceHeight,-1f - -count*0.005f);
+		Vector3 savePosition=(Vector3)firstPiecePosition + new Vector3(columnNo*pieceWidth*actualPieceWidth,-rowNo*pieceHeight*actualPieceHeight,-1f + count*0.005f);
 		Vector3 startPosition=savePosition;
 
 		//Check For Save
@@ -117,14 +117,14 @@ public class CreatePuzzle : MonoBehaviour {
 			startPosition=new Vector3(pieceData.x,pieceData.y,pieceData.z);
 		}
 
-		GameObject goPiece=Instantiate(puzzlePiecePrefab,startPosition,Quaternion.identity) as GameObject;
+		GameObject goPiece=Instantiate(puzzlePiecePrefab,startPosition,Quaternion.identity);
 		goPiece.transform.localScale= new Vector3(pieceWidth,pieceHeight,1f);
 		goPiece.transform.localEulerAngles=new Vector3(0,180,0);
 		goPiece.name = "Piece " + columnNo.ToString() + rowNo.ToString() ;
 
 
 		// find correct mesh
-		Mesh mesh=GetMeshFilter(rowNo,columnNo);
+		Mesh mesh=GetMesh(rowNo,columnNo);
 		goPiece.GetComponent<MeshFilter>().mesh = mesh;
 
 
@@ -132,7 +132,6 @@ public class CreatePuzzle : MonoBehaviour {
 		goPiece.GetComponent<MeshRenderer>().sortingOrder=count;
 		goPiece.GetComponent<MeshRenderer>().material.mainTexture=image;
 		goPiece.GetComponent<MeshRenderer>().sortingLayerName=sortingLayerName;
-		goPiece.GetComponent<MeshRenderer>().sortingOrder=count;
 
 
 		goPiece.transform.Find("Shadow").GetComponent<MeshFilter>().mesh=mesh;
@@ -193,7 +192,7 @@ public class CreatePuzzle : MonoBehaviour {
 
 	}
 
-	private Mesh GetMeshFilter(int rowNo,int columnNo) {
+	private Mesh GetMesh(int rowNo,int columnNo) {
 		if(rowNo==0 && columnNo==0) {
 			return TL;
 		}
