@@ -147,7 +147,7 @@ public class GameManager : MonoBehaviour {
 						GamePlayGUI.instance.Invoke ("ShowDoneScreen",1f);
 		}
 
-		//Saved Also Wrony Pieces
+		//Saved Also Wrong Pieces
 		if(GameStatusPlay!=2) {
 		PlayerPrefs.SetString ("Tiempo-"+currentFolderName+"-"+currentImage+"-"+Tokens,GameTime);
 			if(Ini) {
@@ -159,7 +159,7 @@ public class GameManager : MonoBehaviour {
 		}
 	}
 
-	public void saveStarts(){
+	public void saveStars(){
 		
 		PlayerPrefs.SetInt (currentFolderName+"-"+currentImage+"-"+Tokens, 1);		
 		PlayerPrefs.SetString("Tiempo-"+currentFolderName+"-"+currentImage+"-"+Tokens,"00:00");
@@ -174,11 +174,11 @@ public class GameManager : MonoBehaviour {
 
 	}
 
-	public void FindPrefs(string namepref,bool saveStart){
+	public void FindPrefs(string namepref,bool saveStar){
 		if (PlayerPrefs.GetInt (namepref,0)==0) {
 			
-			if(saveStart==true){
-				saveStarts();
+			if(saveStar==true){
+				saveStars();
 			}
 			else{
 				saveCups();
