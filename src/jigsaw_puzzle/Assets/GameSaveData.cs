@@ -74,9 +74,9 @@ public  class GameSaveData {
 		cups =0;
 	}
 
-	public int FindIndexOf(String a){
+	public int FindIndexOf(string key){
 		for (int i=0; i < this.puzzles.Count; i++) {
-			if(this.puzzles[i].name==a) {
+			if(this.puzzles[i].name==key) {
 				return i;
 			}
 		}
